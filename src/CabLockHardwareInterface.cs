@@ -129,18 +129,17 @@ namespace CabLockHardware
         /// </summary>
         public object GetHardwareAddressFromCribBin(string cribBin)
         {            
-            // A bin with no '-' leaves a single element, so reading posString[1] throws instead of
-            // returning -1.
             string[] posString = cribBin.Split('-');          
             int door = -1;
             //and off by one because the relay numbers are zero based.
-            if(Int32.TryParse(posString[1], out door))
+            if(posString.Length > 1 && Int32.TryParse(posString[1], out door))
             {
                 // Relay numbers are zero based while bin door numbers start at 1.
                 --door;
             }
             else
             {
+                door = -1;
                 MachineManager.GlobalManager.OnMachineError(
                     string.Format(ATRMessage.Invalid_CribBin_Format_0, cribBin),
                     string.Format(ATRMessage.Bin_0_has_an_invalid_format_The_expected_CribBin_format_for_this_machine_is_CRIBDOORNUMBERXX, cribBin),
