@@ -112,7 +112,7 @@ namespace CabLockHardware.Tests
         }
 
         [Fact]
-        public void OpenAllOpensEveryRelayOnMultiStoreAndNoneOnCabLock()
+        public async Task OpenAllOpensEveryRelayOnMultiStoreAndNoneOnCabLock()
         {
             using (HostRun run = new HostRun())
             {
@@ -122,7 +122,9 @@ namespace CabLockHardware.Tests
 
                 IOpenable multiStore = (IOpenable)run.Start<CabLockMultistore>(18, 10, "18-01-01").HardwareInterface;
                 multiStore.ShowMessageBox = true;
-                Assert.True(Task.Run(() => multiStore.OpenAll()).Wait(30000)); // a prompt would block it
+                Task<bool> openAll = Task.Run(() => multiStore.OpenAll());
+                Assert.Same(openAll, await Task.WhenAny(openAll, Task.Delay(30000))); // a prompt would block it
+                Assert.True(await openAll);
                 Assert.True(multiStore.ShowMessageBox);
                 Assert.Equal(Enumerable.Range(0, 16).SelectMany(relay => new[] { "relay " + relay + " open", "relay " + relay + " close" }), run.Relays(32));
             }
