@@ -48,8 +48,9 @@ namespace HostStubs
                     saved[value.Name] = (string)value.SerializedValue;
                 }
             }
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath(context)));
-            File.WriteAllLines(FilePath(context), saved.Select(pair => pair.Key + "=" + pair.Value));
+            string path = FilePath(context);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, saved.Select(pair => pair.Key + "=" + pair.Value));
         }
 
         private static string FilePath(SettingsContext context)
