@@ -249,30 +249,37 @@ namespace CabLockHardware
         //we are closing it and start the process of completing the transaction
         private void ThreadingTimerCallback(Object state)
         {
-            int address = (int)state;
-            if (_groups.ContainsKey(address))
+            try
             {
-                // Unlike Open, no pause is put between these close commands.
-                foreach (int number in _groups[address])
+                int address = (int)state;
+                if (_groups.ContainsKey(address))
                 {
-                    _board.CloseRelay(number);
+                    // Unlike Open, no pause is put between these close commands.
+                    foreach (int number in _groups[address])
+                    {
+                        _board.CloseRelay(number);
+                    }
                 }
+                else
+                {
+                    _board.CloseRelay(address);
+                }
+                address = -1;
+                CloseMessageBox();
             }
-            else
+            catch (Exception ex)
             {
-                _board.CloseRelay(address);
+                MachineManager.GlobalManager.OnMachineError(ATRMessage.Open_Drawer, ex.Message, MessageBoxButtons.OK, ex);
             }
-            address = -1;
-            CloseMessageBox();
         }
-        //called from non-UI tread, closes the active popup if it is the open drawer prompt
+        //called from non-UI tread, has the prompt's own thread close the active popup if it is the open drawer prompt
         private static void CloseMessageBox()
         {
             // Only the active form is checked, and only by its title, so the prompt is left open
             // if another window has focus.
             Form form = Form.ActiveForm;
             if (form != null && form.Text.Equals("Open Drawer"))
-                form.Close();
+                form.BeginInvoke(new MethodInvoker(form.Close));
         }
 
         /// <summary>
@@ -313,12 +320,19 @@ namespace CabLockHardware
         private bool OpenAsync(string cribBin)
         {
             // Returns false only when the work item could not be queued; errors inside Open happen
-            // on the pool thread and are never seen by the caller.
+            // on the pool thread and are reported to the machine manager, not to the caller.
             return ThreadPool.QueueUserWorkItem(
                                     state =>
                                     {
                                         string passedState = (string)state;
-                                        Open(passedState); //call Open method
+                                        try
+                                        {
+                                            Open(passedState); //call Open method
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            MachineManager.GlobalManager.OnMachineError(ATRMessage.Open_Drawer, ex.Message, MessageBoxButtons.OK, ex);
+                                        }
                                     }, cribBin);
         }
     }

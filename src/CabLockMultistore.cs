@@ -49,7 +49,7 @@ namespace CabLockHardware
         public static IList<STATION> TakeAfterIssue()
         {
             // Falls back to the newest pending transaction when no recent issue bin is recorded;
-            // if neither gives a bin, an empty list is returned.
+            // if neither gives a bin with a door part, an empty list is returned.
             string mostRecentIssueBin = ATRLiteManager.Global.MostRecentIssueBin;
             //first try to get the wanted Bin from the Most Recent Issue Bin on the Global Manager
             //if this is empty, try to get it from the last pending transaction in progress
@@ -66,9 +66,8 @@ namespace CabLockHardware
                 }
             }
 
-            if (!String.IsNullOrEmpty(mostRecentIssueBin))
+            if (!String.IsNullOrEmpty(mostRecentIssueBin) && mostRecentIssueBin.Contains("-"))
             {
-                // A bin without two '-' separated parts makes cribBin[1] throw.
                 string[] cribBin = mostRecentIssueBin.Split('-');
                 //cribBin[0] is the crib
                 //cribBin[1] is the bin in which we issued an item

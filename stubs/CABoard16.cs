@@ -1,5 +1,5 @@
 // Stand-in for the 16-relay board's driver (a device, not rebuilt): it opens no serial port and
-// prints one line a command to standard output.
+// prints one line a command to standard output; opening a relay the board does not have throws.
 using System;
 
 namespace CABoardInterface
@@ -15,6 +15,10 @@ namespace CABoardInterface
 
         public void OpenRelay(int relay)
         {
+            if (relay < 0 || relay > 15)
+            {
+                throw new ArgumentOutOfRangeException("relay");
+            }
             Console.WriteLine("{0}: relay {1} open", _comPort, relay);
         }
 

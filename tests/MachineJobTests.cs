@@ -4,6 +4,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using CabLockHardware.Properties;
 using ValviVik.ATR.BOL;
 using ValviVik.ATR.Data;
@@ -37,6 +38,7 @@ namespace CabLockHardware.Tests
         {
             using (HostRun run = new HostRun())
             {
+                Control.CheckForIllegalCrossThreadCalls = true;
                 CabLockMachine machine = run.Start<CabLockMachine>(12, 1500, "12-01");
 
                 Assert.True(machine.Issue("12-01", 1, 1));
@@ -66,6 +68,8 @@ namespace CabLockHardware.Tests
 
                 pending.Clear();
                 Assert.Empty(takeAfterIssue());
+                ATRLiteManager.Global.MostRecentIssueBin = "0105";
+                Assert.Empty(takeAfterIssue());
             }
         }
 
@@ -75,6 +79,9 @@ namespace CabLockHardware.Tests
             using (HostRun run = new HostRun())
             {
                 CabLockMultistore machine = run.Start<CabLockMultistore>(14, 10, "14-01-01", "14-02-01");
+                Assert.True(machine.Return("14-17-01", 1)); // the board has no relay 16
+                Assert.True(SpinWait.SpinUntil(() => run.Errors.Length > 0, 20000));
+                Assert.StartsWith("Open Drawer", run.Errors[0]);
 
                 Assert.True(machine.Return("14-02-01", 1));
                 Assert.Equal(new[] { "relay 1 open", "relay 1 close" }, run.Relays(2));
