@@ -171,7 +171,7 @@ namespace CabLockHardware
             //here we need to notify the user that we are about to close all the relays that
             //were open. If there is no user interaction needed, the doors will automatically browse closed.
             //If popup was issued, then we have to close it in the thread
-            var timer = new System.Threading.Timer(new TimerCallback(ThreadingTimerCallback), hardwareAddress, -1/*Timeout.Infinite*/, -1/*Timeout.Infinite*/);
+            var timer = new System.Threading.Timer(new TimerCallback(ThreadingTimerCallback), hardwareAddress, Timeout.Infinite, Timeout.Infinite);
             try
             {
                 // Some locks need multiple relays to be closed to actuate the lock.
@@ -196,7 +196,7 @@ namespace CabLockHardware
                 {
                     // Arms the one-shot relock just before the blocking prompt, so the timeout
                     // counts from when the prompt appears.
-                    timer.Change(timeoutMilliseconds, -1/*Timeout.Infinite*/);
+                    timer.Change(timeoutMilliseconds, Timeout.Infinite);
                     UIController.Global.UserInteractionRequest(
                         string.Format(ATRMessage.Open_drawer_0_on_Crib_1_Do_not_press_OK_until_you_have_opened_the_drawer, hardwareAddress + 1, _myCrib),
                     ATRMessage.Open_Drawer,
@@ -212,7 +212,7 @@ namespace CabLockHardware
                 {
                     // Stops the timer before relocking here; if it already fired, the relays get a
                     // second close command.
-                    timer.Change(-1/*Timeout.Infinite*/, -1/*Timeout.Infinite*/);
+                    timer.Change(Timeout.Infinite, Timeout.Infinite);
                     // Some locks need multiple relays to be closed to actuate the lock.
                     // all open relays must be closed manually
                     if (_groups.ContainsKey(hardwareAddress))
